@@ -5,7 +5,7 @@ using UnityEngine;
 // ReSharper disable once InconsistentNaming
 namespace Speedrunner
 {
-    public class ConfigMenu : OptionInterface
+    public partial class ConfigMenu : OptionInterface
     {
         private const float topRow = 550f;
 
@@ -49,39 +49,11 @@ namespace Speedrunner
             {
                 "Enable Monk-style Gates",
             }));
-        }
-
-        public override void Initialize()
-        {
-            base.Initialize();
-            Tabs = new OpTab[]
-            {
-                new OpTab(instance, "Options"),
-            };
-
-            var y = topRow;
-
-            AddTextLabel("The Speedrunner", topRow, 140f, 300f, 30f, bigText: true);
-            y -= 35f;
-            AddTextLabel("Invisibility with Custom-coloured Eyes", y);
-            y -= 20f;
-            AddTextLabel("(Requires Jolly Co-op.)", y);
-            y -= 40f;
-
-            AddCheckBox(invisJollyP1, firstCol, y);
-            AddCheckBox(invisJollyP2, secondCol, y);
-            y -= 35f;
-            AddCheckBox(invisJollyP3, firstCol, y);
-            AddCheckBox(invisJollyP4, secondCol, y);
-
-            y -= 40f;
-
-            AddTextLabel("Options", y);
-
-            y -= 40f;
-
-            AddCheckBox(oneCycle, firstCol, y);
-            AddCheckBox(monkGates, secondCol, y);
+            tracking = config.Bind("tracking", false);
+            meanTracking = config.Bind("meanTracking", false);
+            skippableEncounter = config.Bind("skippableEncounter", true);
+            alternateOE = config.Bind("alternateOE", true);
+            noClip = config.Bind("Noclip", KeyCode.V);
         }
 
         void AddTextLabel(string text, float pos_y, float pos_x = 280f, float size_x = 20f, float size_y = 20f, bool bigText = false)

@@ -4,12 +4,13 @@ using UnityEngine;
 
 namespace Speedrunner
 {
-    class JollySelectMenu
+    static partial class JollySelectMenu
     {
         public static void Apply()
         {
             On.JollyCoop.JollyMenu.JollyPlayerSelector.Update += JollyPlayerSelector_Update;
             On.JollyCoop.JollyMenu.JollyPlayerSelector.GrafUpdate += JollyPlayerSelector_GrafUpdate;
+            IL.JollyCoop.JollyMenu.JollyPlayerSelector.ctor += JollyPlayerSelector_ctor;
         }
 
         public static void JollyPlayerSelector_Update(On.JollyCoop.JollyMenu.JollyPlayerSelector.orig_Update orig, JollyPlayerSelector self)

@@ -8,10 +8,13 @@ using System.Globalization;
 
 namespace Speedrunner
 {
-    static class OracleHooks
+    static partial class OracleHooks
     {
         public static void Apply()
         {
+            Plugin.Logger.LogInfo("ORACLEAPPLY");
+            On.PebblesPearl.Update += PebblesPearl_Update;
+            On.Oracle.OracleSwarmer.BitByPlayer += OracleSwarmer_BitByPlayer;
             On.SLOracleBehaviorHasMark.MoonConversation.PearlIntro += MoonConversation_PearlIntro;
             On.SLOracleBehaviorHasMark.MoonConversation.AddEvents += MoonConversation_AddEvents;
             On.SSOracleBehavior.PebblesConversation.AddEvents += PebblesConversation_AddEvents;

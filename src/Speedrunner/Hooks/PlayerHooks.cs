@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Speedrunner
 {
-    class PlayerHooks
+    partial class PlayerHooks
     {
         public static void Apply()
         {
@@ -17,6 +17,8 @@ namespace Speedrunner
                 typeof(PlayerHooks).GetMethod(nameof(StoryGameSession_slugPupMaxCount_get), BindingFlags.Public | BindingFlags.Static));
 
             On.Player.Update += Player_Update;
+            On.AbstractCreature.ctor += AbstractCreature_ctor;
+            On.PlayerState.Copy += PlayerState_Copy;
 
             On.PlayerGraphics.JollyFaceColorMenu += PlayerGraphics_JollyFaceColorMenu;
             On.PlayerGraphics.DrawSprites += PlayerGraphics_DrawSprites;
@@ -52,13 +54,6 @@ namespace Speedrunner
                 return 1000;
             }
             return result;
-        }
-
-        private static void Player_Update(On.Player.orig_Update orig, Player self, bool eu)
-        {
-            orig(self, eu);
-
-            self.GetSpeedcat().Update();
         }
 
         public static Color PlayerGraphics_JollyFaceColorMenu(On.PlayerGraphics.orig_JollyFaceColorMenu orig, SlugcatStats.Name slugName, SlugcatStats.Name reference, int playerNumber)

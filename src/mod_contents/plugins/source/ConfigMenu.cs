@@ -15,35 +15,13 @@ using Vector2 = UnityEngine.Vector2;
 
 namespace Speedrunner;
 
-public class ConfigMenu : OptionInterface
+public partial class ConfigMenu : OptionInterface
 {
-    public static ConfigMenu instance = new();
-    public static Configurable<bool> invisJollyP1;
-    public static Configurable<bool> invisJollyP2;
-    public static Configurable<bool> invisJollyP3;
-    public static Configurable<bool> invisJollyP4;
     public static Configurable<bool> tracking;
     public static Configurable<bool> meanTracking;
     public static Configurable<bool> skippableEncounter;
     public static Configurable<bool> alternateOE;
     public static Configurable<KeyCode> noClip;
-    public static Configurable<bool> oneCycle;
-    public static Configurable<bool> monkGates;
-
-    public ConfigMenu()
-    {
-        invisJollyP1 = config.Bind("InvisJolly", true);
-        invisJollyP2 = config.Bind("InvisJollyP2", false);
-        invisJollyP3 = config.Bind("InvisJollyP3", false);
-        invisJollyP4 = config.Bind("InvisJollyP4", false);
-        tracking = config.Bind("tracking", false);
-        meanTracking = config.Bind("meanTracking", false);
-        skippableEncounter = config.Bind("skippableEncounter", true);
-        alternateOE = config.Bind("alternateOE", true);
-        noClip = config.Bind("Noclip", KeyCode.V);
-        oneCycle = config.Bind("OneCycle", true);
-        monkGates = config.Bind("MonkGates", false);
-    }
 
     private const int _t = 170;
     private const int m = 190;

@@ -1,13 +1,11 @@
 using BepInEx;
 using BepInEx.Logging;
-using HUD;
 using JollyCoop;
 using Menu;
 using MonoMod.RuntimeDetour;
 using MoreSlugcats;
 using RWCustom;
 using SlugBase.Features;
-using SlugBase.SaveData;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -12,13 +12,8 @@ using static Speedrunner.Plugin;
 
 namespace Speedrunner;
 
-internal static class JollySelectMenu
+internal static partial class JollySelectMenu
 {
-    public static void Apply()
-    {
-        IL.JollyCoop.JollyMenu.JollyPlayerSelector.ctor += JollyPlayerSelector_ctor;
-    }
-
     private static void JollyPlayerSelector_ctor(ILContext il)
     {
         try

@@ -198,19 +198,12 @@ class pageSpecial4 : IpageCode
 }
 
 
-internal class OracleHooks
+internal static partial class OracleHooks
 {
-    public static void Apply()
-    {
-        Plugin.Logger.LogInfo("ORACLEAPPLY");
-        On.PebblesPearl.Update += PebblesPearl_Update;
-        On.Oracle.OracleSwarmer.BitByPlayer += OracleSwarmer_BitByPlayer;
-    }
-
     private static void OracleSwarmer_BitByPlayer(On.Oracle.OracleSwarmer.orig_BitByPlayer orig, Oracle.OracleSwarmer self, Creature.Grasp grasp, bool eu)
     {
         bool special = (ExtEnum<ProcessManager.ProcessID>)self.oracle.room.game.manager.upcomingProcess == (ExtEnum<ProcessManager.ProcessID>)MoreSlugcats.MoreSlugcatsEnums.ProcessID.SpearMasterPostCredits;
-        if ((ExtEnum<DataPearl.AbstractDataPearl.DataPearlType>)self.oracle.ID == (ExtEnum<DataPearl.AbstractDataPearl.DataPearlType>)DataPearl.AbstractDataPearl.DataPearlType.Misc 
+        if (self.oracle.ID == Oracle.OracleID.SS 
             && grasp.grabber is Player player
             && player.IsSpeedcat())
         {

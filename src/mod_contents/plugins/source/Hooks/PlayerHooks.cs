@@ -8,15 +8,8 @@ using Random = UnityEngine.Random;
 
 namespace Speedrunner;
 
-internal class PlayerHooks
+internal partial class PlayerHooks
 {
-    public static void Apply()
-    {
-        On.AbstractCreature.ctor += AbstractCreature_ctor;
-        On.Player.Update += Player_Update;
-        On.PlayerState.Copy += PlayerState_Copy;
-    }
-
     private static List<Player> TrackList = new();
     public static void AddToList(Player deleter)
     {
@@ -69,6 +62,7 @@ internal class PlayerHooks
             self.bodyChunkConnections[0].distance = 0f;
 
         }
+        self.GetSpeedcat().Update();
     }
 
     private static void PlayerState_Copy(On.PlayerState.orig_Copy orig, PlayerState self, PlayerState copyFrom)
