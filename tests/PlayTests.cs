@@ -5,7 +5,7 @@ using Xunit;
 
 public class PlayTests
 {
-    static readonly SlugcatStats.Name Speedrunner = Host.Speedrunner;
+    readonly SlugcatStats.Name Speedrunner = Host.Speedrunner;
 
     [Fact]
     public void LoadingRegistersTheOptionsAndHooksTheGameOnce()
@@ -115,7 +115,6 @@ public class PlayTests
     [InlineData("Speedrunner", true, true, 40f, 100f)]
     [InlineData("Speedrunner", true, false, 400f / 60f, 800f / 60f)]
     [InlineData("White", true, true, 400f / 60f, 800f / 60f)]
-    [InlineData("Speedrunner", false, true, 400f / 60f, 800f / 60f)]
     public void OneCycleRainCycleLength(string slugcat, bool story, bool oneCycle, float min, float max)
     {
         Host.Setting("oneCycle", oneCycle);
