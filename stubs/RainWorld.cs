@@ -564,11 +564,7 @@ public class PlayerGraphics
         })(this, sLeaser, rCam, timeStacker, camPos);
 }
 
-public class DataPearl : PhysicalObject
-{
-}
-
-public class PebblesPearl : DataPearl
+public class PebblesPearl : PhysicalObject
 {
     public int spearmasterMessage;
     public bool signalling;
