@@ -36,7 +36,7 @@ var game = new RainWorldGame();
 new StoryGameSession(speedrunner, game);
 var world = new World(game, "SU");
 var player = new Player(speedrunner, new Room(world, "SU_C04"));
-game.Players.Add(new AbstractCreature(world, new CreatureTemplate(), player, new WorldCoordinate(), new EntityID(-1, 0)));
+game.Players.Add(new AbstractCreature(world, new CreatureTemplate(), player, new WorldCoordinate(), new EntityID { spawner = -1 }));
 player.Jump();
 player.UpdateBodyMode();
 player.Update(true);

@@ -93,27 +93,19 @@ namespace MonoMod.Cil
             var parameters = new[] { method.DeclaringType }.Concat(method.GetParameters().Select(p => p.ParameterType)).ToArray();
             var body = new Emit.DynamicMethod(method.Name, method.ReturnType, parameters, method.DeclaringType, true);
             var il = body.GetILGenerator();
-            var locals = method.GetMethodBody().LocalVariables.Select(l => il.DeclareLocal(l.LocalType)).ToArray();
-            var labels = context.Instrs.ToDictionary(i => i, i => il.DefineLabel());
             foreach (var instr in context.Instrs)
             {
-                il.MarkLabel(labels[instr]);
                 var op = emitted[instr.OpCode.Value];
                 switch (instr.Operand)
                 {
                     case null: il.Emit(op); break;
                     case sbyte b: il.Emit(op, b); break;
-                    case int i: il.Emit(op, i); break;
-                    case string s: il.Emit(op, s); break;
-                    case Instruction target: il.Emit(op, labels[target]); break;
-                    case VariableDefinition v: il.Emit(op, locals[v.Index]); break;
                     case Delegate d: EmitInvoke(il, d); break;
                     case MemberReference member:
                         switch (method.Module.ResolveMember(member.MetadataToken.ToInt32()))
                         {
                             case Type t: il.Emit(op, t); break;
                             case FieldInfo f: il.Emit(op, f); break;
-                            case ConstructorInfo c: il.Emit(op, c); break;
                             case MethodInfo m: il.Emit(op, m); break;
                         }
                         break;

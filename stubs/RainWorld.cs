@@ -29,8 +29,6 @@ public class ExtEnum<T>
     public override bool Equals(object obj) => obj is ExtEnum<T> other && other.value == value;
 
     public override int GetHashCode() => value.GetHashCode();
-
-    public override string ToString() => value;
 }
 
 public class RainWorld
@@ -46,7 +44,7 @@ public class RainWorld
 public class Options
 {
     public JollyColorMode jollyColorMode = JollyColorMode.DEFAULT;
-    public JollyCoop.JollyPlayerOptions[] jollyPlayerOptionsArray = Enumerable.Range(0, 4).Select(i => new JollyCoop.JollyPlayerOptions(i)).ToArray();
+    public JollyCoop.JollyPlayerOptions[] jollyPlayerOptionsArray = Enumerable.Range(0, 4).Select(i => new JollyCoop.JollyPlayerOptions()).ToArray();
 
     public class JollyColorMode : ExtEnum<JollyColorMode>
     {
@@ -67,13 +65,13 @@ public static class ModManager
 
     public class Mod
     {
-        public string id, name, version, path;
+        public string id, path;
 
         // The mod in a folder, as its modinfo.json names it.
         public static Mod Load(string path)
         {
             var info = JObject.Parse(File.ReadAllText(Path.Combine(path, "modinfo.json")));
-            return new Mod { id = (string)info["id"], name = (string)info["name"], version = (string)info["version"], path = Path.GetFullPath(path) };
+            return new Mod { id = (string)info["id"], path = Path.GetFullPath(path) };
         }
     }
 }
@@ -182,8 +180,6 @@ public class ConfigurableInfo
 public enum FLabelAlignment
 {
     Center,
-    Left,
-    Right,
 }
 
 public class FSprite
@@ -209,21 +205,12 @@ public class ProcessManager
 
 public class SlugcatStats
 {
-    public Name name;
-
-    public SlugcatStats(Name name)
-    {
-        this.name = name;
-    }
-
-    public static IntVector2 SlugcatFoodMeter(Name slugcat) => Hook.On<On.SlugcatStats.orig_SlugcatFoodMeter>(
-        s => s == Name.Red ? new IntVector2(9, 6) : s == Name.Yellow ? new IntVector2(5, 3) : new IntVector2(7, 4))(slugcat);
+    public static IntVector2 SlugcatFoodMeter(Name slugcat) => Hook.On<On.SlugcatStats.orig_SlugcatFoodMeter>(s => new IntVector2(7, 4))(slugcat);
 
     public class Name : ExtEnum<Name>
     {
         public static readonly Name White = new Name("White", true);
         public static readonly Name Yellow = new Name("Yellow", true);
-        public static readonly Name Red = new Name("Red", true);
 
         public Name(string value, bool register = false) : base(value, register)
         {
@@ -422,25 +409,17 @@ public struct WorldCoordinate
 
 public struct EntityID
 {
-    public int spawner, number;
-
-    public EntityID(int spawner, int number)
-    {
-        this.spawner = spawner;
-        this.number = number;
-    }
+    public int spawner;
 }
 
 public class AbstractCreature
 {
-    public World world;
     public Creature realizedCreature;
     public EntityID ID;
 
     public AbstractCreature(World world, CreatureTemplate creatureTemplate, Creature realizedCreature, WorldCoordinate pos, EntityID ID)
         => Hook.On<On.AbstractCreature.orig_ctor>((self, w, t, c, p, id) =>
         {
-            self.world = w;
             self.realizedCreature = c;
             self.ID = id;
         })(this, world, creatureTemplate, realizedCreature, pos, ID);
@@ -462,18 +441,16 @@ public class PlayerState
     {
         self.alive = from.alive;
         self.deathCount = from.deathCount;
-        self.foodInStomach = from.foodInStomach;
     })(this, copyFrom);
 }
 
 public class Player : Creature
 {
-    public SlugcatStats slugcatStats;
     public SlugcatStats.Name SlugCatClass;
     public PlayerState playerState;
     public InputPackage[] input = new InputPackage[10];
     public BodyModeIndex bodyMode = BodyModeIndex.Default;
-    public AnimationIndex animation = AnimationIndex.None;
+    public AnimationIndex animation;
     public float jumpBoost;
     public float[] dynamicRunSpeed = new float[2];
     public bool objectInStomach;
@@ -482,7 +459,6 @@ public class Player : Creature
 
     public Player(SlugcatStats.Name slugcat, Room room, int playerNumber = 0)
     {
-        slugcatStats = new SlugcatStats(slugcat);
         SlugCatClass = slugcat;
         this.room = room;
         playerState = new PlayerState(playerNumber);
@@ -502,7 +478,7 @@ public class Player : Creature
 
     public struct InputPackage
     {
-        public int x, y;
+        public int y;
     }
 
     public class BodyModeIndex : ExtEnum<BodyModeIndex>
@@ -518,7 +494,6 @@ public class Player : Creature
 
     public class AnimationIndex : ExtEnum<AnimationIndex>
     {
-        public static readonly AnimationIndex None = new AnimationIndex("None", true);
         public static readonly AnimationIndex Flip = new AnimationIndex("Flip", true);
 
         public AnimationIndex(string value, bool register = false) : base(value, register)
@@ -546,7 +521,7 @@ public class PlayerGraphics
     }
 
     public static void PopulateJollyColorArray(SlugcatStats.Name reference) => Hook.On<On.PlayerGraphics.orig_PopulateJollyColorArray>(
-        r => jollyColors = Enumerable.Range(0, 4).Select(i => new[] { JollyBodyColorMenu(JollyCoop.JollyCustom.JollyOptions(i).playerClass, r), Color.black }).ToArray())(reference);
+        r => jollyColors = Enumerable.Range(0, 4).Select(i => new[] { Color.white, Color.black }).ToArray())(reference);
 
     public static Color JollyBodyColorMenu(SlugcatStats.Name slugName, SlugcatStats.Name reference) => Color.white;
 
@@ -554,14 +529,7 @@ public class PlayerGraphics
         => Hook.On<On.PlayerGraphics.orig_JollyFaceColorMenu>((s, r, n) => new Color(0.004f, 0.004f, 0.004f))(slugName, reference, playerNumber);
 
     public void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
-        => Hook.On<On.PlayerGraphics.orig_DrawSprites>((self, s, r, t, c) =>
-        {
-            foreach (var sprite in s.sprites)
-            {
-                sprite.color = Color.white;
-                sprite.isVisible = true;
-            }
-        })(this, sLeaser, rCam, timeStacker, camPos);
+        => Hook.On<On.PlayerGraphics.orig_DrawSprites>((self, s, r, t, c) => { })(this, sLeaser, rCam, timeStacker, camPos);
 }
 
 public class PebblesPearl : PhysicalObject
@@ -606,12 +574,10 @@ public class Conversation
 
     public class DialogueEvent
     {
-        public Conversation owner;
         public int initialWait;
 
         public DialogueEvent(Conversation owner, int initialWait)
         {
-            this.owner = owner;
             this.initialWait = initialWait;
         }
     }
@@ -639,12 +605,15 @@ public class Conversation
     }
 }
 
-public class SSOracleBehavior : Conversation.IOwnAConversation
+public class OracleBehavior : Conversation.IOwnAConversation
 {
     public Oracle.Oracle oracle;
 
     public RainWorld rainWorld => Custom.rainWorld;
+}
 
+public class SSOracleBehavior : OracleBehavior
+{
     public class PebblesConversation : Conversation
     {
         public SSOracleBehavior owner;
@@ -670,12 +639,8 @@ public class SSOracleBehavior : Conversation.IOwnAConversation
     }
 }
 
-public class SLOracleBehaviorHasMark : Conversation.IOwnAConversation
+public class SLOracleBehaviorHasMark : OracleBehavior
 {
-    public Oracle.Oracle oracle;
-
-    public RainWorld rainWorld => Custom.rainWorld;
-
     public class MoonConversation : Conversation
     {
         public SLOracleBehaviorHasMark myBehavior;
@@ -721,7 +686,6 @@ namespace Oracle
     public class OracleID : ExtEnum<OracleID>
     {
         public static readonly OracleID SS = new OracleID("SS", true);
-        public static readonly OracleID SL = new OracleID("SL", true);
 
         public OracleID(string value, bool register = false) : base(value, register)
         {
@@ -779,22 +743,12 @@ namespace Menu
 
     public class MenuObject
     {
-        public Menu menu;
         public MenuObject owner;
         public List<MenuObject> subObjects = new List<MenuObject>();
 
         public MenuObject(Menu menu, MenuObject owner)
         {
-            this.menu = menu;
             this.owner = owner;
-        }
-
-        public virtual void Update()
-        {
-        }
-
-        public virtual void GrafUpdate(float timeStacker)
-        {
         }
     }
 
@@ -828,19 +782,16 @@ namespace Menu.Remix.MixedUI
 {
     public class UIelement
     {
-        public Vector2 pos, size;
         public string description = "";
     }
 
     public class OpTab
     {
-        public readonly OptionInterface owner;
         public readonly string name;
         public readonly List<UIelement> items = new List<UIelement>();
 
         public OpTab(OptionInterface owner, string name = "")
         {
-            this.owner = owner;
             this.name = name;
         }
 
@@ -850,33 +801,29 @@ namespace Menu.Remix.MixedUI
     public class OpLabel : UIelement
     {
         public string text;
-        public bool bigText;
 
         public OpLabel(Vector2 pos, Vector2 size, string text = "TEXT", FLabelAlignment alignment = FLabelAlignment.Center, bool bigText = false)
         {
-            this.pos = pos;
-            this.size = size;
             this.text = text;
-            this.bigText = bigText;
         }
 
-        public OpLabel(float posX, float posY, string text = "TEXT") : this(new Vector2(posX, posY), new Vector2(100f, 20f), text, FLabelAlignment.Left)
+        public OpLabel(float posX, float posY, string text = "TEXT")
         {
+            this.text = text;
         }
     }
 
     public class OpCheckBox : UIconfig
     {
-        public OpCheckBox(Configurable<bool> config, Vector2 pos) : base(config, pos)
+        public OpCheckBox(Configurable<bool> config, Vector2 pos) : base(config)
         {
         }
     }
 
     public class OpKeyBinder : UIconfig
     {
-        public OpKeyBinder(Configurable<KeyCode> config, Vector2 pos, Vector2 size, bool collisionCheck = true, BindController controllerNo = BindController.AnyController) : base(config, pos)
+        public OpKeyBinder(Configurable<KeyCode> config, Vector2 pos, Vector2 size, bool collisionCheck = true, BindController controllerNo = BindController.AnyController) : base(config)
         {
-            this.size = size;
         }
 
         public enum BindController
@@ -892,10 +839,9 @@ namespace Menu.Remix.MixedUI.ValueTypes
     {
         public readonly ConfigurableBase cfgEntry;
 
-        public UIconfig(ConfigurableBase cfgEntry, Vector2 pos)
+        public UIconfig(ConfigurableBase cfgEntry)
         {
             this.cfgEntry = cfgEntry;
-            this.pos = pos;
         }
     }
 }
@@ -904,13 +850,7 @@ namespace JollyCoop
 {
     public class JollyPlayerOptions
     {
-        public int playerNumber;
         public SlugcatStats.Name playerClass;
-
-        public JollyPlayerOptions(int playerNumber)
-        {
-            this.playerNumber = playerNumber;
-        }
     }
 
     public static class JollyCustom
@@ -943,7 +883,6 @@ namespace JollyCoop.JollyMenu
             dialog = menu;
             this.index = index;
             portrait = new global::Menu.MenuIllustration(menu, this, "", "MultiplayerPortrait" + index + "1", pos, true, true);
-            subObjects.Add(portrait);
             (IL.JollyCoop.JollyMenu.JollyPlayerSelector.Body ?? (self => self.Construct()))(this);
         }
 
@@ -961,8 +900,8 @@ namespace JollyCoop.JollyMenu
 
         public Color FadePortraitSprite(Color color, float timeStacker) => color;
 
-        public override void Update() => Hook.On<On.JollyCoop.JollyMenu.JollyPlayerSelector.orig_Update>(self => { })(this);
+        public void Update() => Hook.On<On.JollyCoop.JollyMenu.JollyPlayerSelector.orig_Update>(self => { })(this);
 
-        public override void GrafUpdate(float timeStacker) => Hook.On<On.JollyCoop.JollyMenu.JollyPlayerSelector.orig_GrafUpdate>((self, t) => { })(this, timeStacker);
+        public void GrafUpdate(float timeStacker) => Hook.On<On.JollyCoop.JollyMenu.JollyPlayerSelector.orig_GrafUpdate>((self, t) => { })(this, timeStacker);
     }
 }

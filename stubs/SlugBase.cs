@@ -12,7 +12,6 @@ namespace SlugBase
     {
         static Dictionary<string, SlugBaseCharacter> characters;
 
-        public SlugcatStats.Name Name;
         public FeatureList Features;
 
         public static bool TryGet(SlugcatStats.Name name, out SlugBaseCharacter character)
@@ -22,11 +21,7 @@ namespace SlugBase
                 .Where(Directory.Exists)
                 .SelectMany(folder => Directory.GetFiles(folder, "*.json"))
                 .Select(file => JObject.Parse(File.ReadAllText(file)))
-                .ToDictionary(json => (string)json["id"], json => new SlugBaseCharacter
-                {
-                    Name = new SlugcatStats.Name((string)json["id"], true),
-                    Features = new FeatureList((JObject)json["features"]),
-                });
+                .ToDictionary(json => (string)json["id"], json => new SlugBaseCharacter { Features = new FeatureList((JObject)json["features"]) });
             character = null;
             return name != null && characters.TryGetValue(name.value, out character);
         }

@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public static Color black => new Color(0f, 0f, 0f);
         public static Color white => new Color(1f, 1f, 1f);
-
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public struct Vector2
@@ -46,7 +44,7 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x, y, z, w;
+        public float x, y;
     }
 
     public static class Mathf
@@ -88,7 +86,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         V = 118,
     }
 

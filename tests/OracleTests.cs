@@ -27,9 +27,9 @@ public class OracleTests
 
     static SLOracleBehaviorHasMark Moon(SlugcatStats.Name campaign, out Player player)
     {
-        var moon = new SLOracleBehaviorHasMark { oracle = Oracle(campaign, global::Oracle.OracleID.SL) };
+        var moon = new SLOracleBehaviorHasMark { oracle = Oracle(campaign, null) };
         player = new Player(campaign, moon.oracle.room);
-        moon.oracle.room.game.Players.Add(new AbstractCreature(moon.oracle.room.world, new CreatureTemplate(), player, new WorldCoordinate(), new EntityID(-1, 0)));
+        moon.oracle.room.game.Players.Add(new AbstractCreature(moon.oracle.room.world, new CreatureTemplate(), player, new WorldCoordinate(), new EntityID { spawner = -1 }));
         return moon;
     }
 
