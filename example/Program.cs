@@ -21,7 +21,7 @@ foreach (var tab in options.Tabs)
     Console.WriteLine($"Remix page '{tab.name}':");
     foreach (var item in tab.items)
     {
-        Console.WriteLine(item switch
+        Console.WriteLine($"{item.pos.y,4} " + item switch
         {
             OpLabel label => $"  label      {label.text}",
             OpKeyBinder binder => $"  key binder {binder.cfgEntry.key} = {binder.cfgEntry.BoxedValue}",

@@ -327,9 +327,9 @@ namespace On
 
     public static class AbstractCreature
     {
-        public delegate void orig_ctor(global::AbstractCreature self, World world, CreatureTemplate creatureTemplate, Creature realizedCreature, WorldCoordinate pos, EntityID ID);
-        public delegate void hook_ctor(orig_ctor orig, global::AbstractCreature self, World world, CreatureTemplate creatureTemplate, Creature realizedCreature, WorldCoordinate pos, EntityID ID);
-        public static event hook_ctor ctor;
+        public delegate void orig_Realize(global::AbstractCreature self);
+        public delegate void hook_Realize(orig_Realize orig, global::AbstractCreature self);
+        public static event hook_Realize Realize;
     }
 
     public static class PlayerState

@@ -414,15 +414,19 @@ public struct EntityID
 
 public class AbstractCreature
 {
+    public World world;
     public Creature realizedCreature;
     public EntityID ID;
 
     public AbstractCreature(World world, CreatureTemplate creatureTemplate, Creature realizedCreature, WorldCoordinate pos, EntityID ID)
-        => Hook.On<On.AbstractCreature.orig_ctor>((self, w, t, c, p, id) =>
-        {
-            self.realizedCreature = c;
-            self.ID = id;
-        })(this, world, creatureTemplate, realizedCreature, pos, ID);
+    {
+        this.world = world;
+        this.realizedCreature = realizedCreature;
+        this.ID = ID;
+    }
+
+    // Realizes the creature as a player of the story's slugcat, not yet placed in a room.
+    public void Realize() => Hook.On<On.AbstractCreature.orig_Realize>(self => self.realizedCreature = new Player(self.world.game.StoryCharacter, null))(this);
 
     public void Die() => realizedCreature?.Die();
 }
@@ -783,6 +787,7 @@ namespace Menu.Remix.MixedUI
     public class UIelement
     {
         public string description = "";
+        public Vector2 pos;
     }
 
     public class OpTab
@@ -804,6 +809,7 @@ namespace Menu.Remix.MixedUI
 
         public OpLabel(Vector2 pos, Vector2 size, string text = "TEXT", FLabelAlignment alignment = FLabelAlignment.Center, bool bigText = false)
         {
+            this.pos = pos;
             this.text = text;
         }
 
@@ -817,6 +823,7 @@ namespace Menu.Remix.MixedUI
     {
         public OpCheckBox(Configurable<bool> config, Vector2 pos) : base(config)
         {
+            this.pos = pos;
         }
     }
 
@@ -824,6 +831,7 @@ namespace Menu.Remix.MixedUI
     {
         public OpKeyBinder(Configurable<KeyCode> config, Vector2 pos, Vector2 size, bool collisionCheck = true, BindController controllerNo = BindController.AnyController) : base(config)
         {
+            this.pos = pos;
         }
 
         public enum BindController

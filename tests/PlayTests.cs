@@ -12,6 +12,11 @@ public class PlayTests
     {
         Assert.Equal("ConfigMenu", Host.Options.GetType().Name);
         Assert.Equal(11, Host.Options.config.configurables.Count);
+        Host.Options.Initialize();
+        var page = Host.Options.Tabs.Single().items;
+        var labels = page.OfType<Menu.Remix.MixedUI.OpLabel>().Where(l => l.text.EndsWith(":"));
+        Assert.All(page.OfType<Menu.Remix.MixedUI.ValueTypes.UIconfig>().Zip(labels), pair => Assert.InRange(pair.Second.pos.y - pair.First.pos.y, 0f, 5f));
+        Assert.All(page, item => Assert.True(item.pos.y >= 0f));
         RWCustom.Custom.rainWorld.OnModsInit();
         var player = Host.Player(Speedrunner);
         player.Jump();
@@ -92,6 +97,9 @@ public class PlayTests
         }
         Assert.True(player.bodyChunks.All(c => !c.collideWithTerrain && !c.collideWithObjects && c.vel.x == 0f && c.vel.y == 0f));
         Assert.Equal(0f, player.bodyChunkConnections[0].distance);
+        player.Update(true);
+        Assert.True(player.bodyChunks.All(c => c.collideWithTerrain && c.collideWithObjects));
+        Assert.Equal(17f, player.bodyChunkConnections[0].distance);
     }
 
     [Fact]
@@ -113,13 +121,13 @@ public class PlayTests
 
     [Theory]
     [InlineData("Speedrunner", true, true, 40f, 100f)]
-    [InlineData("Speedrunner", true, false, 400f / 60f, 800f / 60f)]
-    [InlineData("White", true, true, 400f / 60f, 800f / 60f)]
+    [InlineData("Speedrunner", true, false, 20f, 20f)]
+    [InlineData("White", true, true, 20f, 20f)]
     public void OneCycleRainCycleLength(string slugcat, bool story, bool oneCycle, float min, float max)
     {
         Host.Setting("oneCycle", oneCycle);
         var world = Host.Player(new SlugcatStats.Name(slugcat), story).room.world;
-        var minutes = new RainCycle(world, 10f).cycleLength / 2400f;
+        var minutes = new RainCycle(world, 20f).cycleLength / 2400f;
         Assert.InRange(minutes, min, max);
         Host.Setting("oneCycle", true);
     }
@@ -193,9 +201,9 @@ public class PlayTests
 
     static Player Tracked(SlugcatStats.Name slugcat, bool story, int spawner, out string log)
     {
-        var player = Host.Player(slugcat, story);
-        log = Host.Log(() => new AbstractCreature(player.room.world, new CreatureTemplate(), player, new WorldCoordinate(), new EntityID { spawner = spawner }));
-        return player;
+        var creature = new AbstractCreature(Host.Player(slugcat, story).room.world, new CreatureTemplate(), null, new WorldCoordinate(), new EntityID { spawner = spawner });
+        log = Host.Log(creature.Realize);
+        return (Player)creature.realizedCreature;
     }
 
     [Fact]

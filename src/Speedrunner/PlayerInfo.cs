@@ -5,6 +5,7 @@ namespace Speedrunner
     public class PlayerInfo
     {
         public WeakReference<Player> playerRef;
+        public float? noClipDistance;
 
         public bool IsSpeedcat
         {

@@ -17,7 +17,7 @@ namespace Speedrunner
                 typeof(PlayerHooks).GetMethod(nameof(StoryGameSession_slugPupMaxCount_get), BindingFlags.Public | BindingFlags.Static));
 
             On.Player.Update += Player_Update;
-            On.AbstractCreature.ctor += AbstractCreature_ctor;
+            On.AbstractCreature.Realize += AbstractCreature_Realize;
             On.PlayerState.Copy += PlayerState_Copy;
 
             On.PlayerGraphics.JollyFaceColorMenu += PlayerGraphics_JollyFaceColorMenu;

@@ -37,7 +37,7 @@ public partial class ConfigMenu : OptionInterface
         OpCheckBox invisJollyP2check = new OpCheckBox(invisJollyP2, new Vector2(m, (_y -= 25)));
         OpCheckBox invisJollyP3check = new OpCheckBox(invisJollyP3, new Vector2(m, (_y -= 25)));
         OpCheckBox invisJollyP4check = new OpCheckBox(invisJollyP4, new Vector2(m, (_y -= 25)));
-        OpLabel jollyP1 = new OpLabel(new Vector2(_t, _y + 4), new(55, 24), "invisDef:");
+        OpLabel jollyP1 = new OpLabel(new Vector2(_t, (_y += 75) + 4), new(55, 24), "invisDef:");
         OpLabel jollyP2 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p2:");
         OpLabel jollyP3 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p3:");
         OpLabel jollyP4 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p4:");
@@ -46,7 +46,7 @@ public partial class ConfigMenu : OptionInterface
         OpLabel trackingHeader = new OpLabel(new Vector2(_t, (_y -= 35)), new(128, 24), "Tracking Logs", alignment: FLabelAlignment.Center, bigText: true);
         OpCheckBox trackingCheck = new OpCheckBox(tracking, new Vector2(m, (_y -= 25)));
         OpCheckBox meanTrackingCheck = new OpCheckBox(meanTracking, new Vector2(m, (_y -= 25)));
-        OpLabel trackingOpt = new OpLabel(new Vector2(_t, _y + 4), new(55, 24), "tracking:");
+        OpLabel trackingOpt = new OpLabel(new Vector2(_t, (_y += 25) + 4), new(55, 24), "tracking:");
         OpLabel meanTrackingOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "meanTrack:");
 
         OpLabel oracleHeader = new OpLabel(new Vector2(_t, (_y -= 35)), new(128, 24), "Oracle Encounters", alignment: FLabelAlignment.Center, bigText: true);
@@ -54,7 +54,7 @@ public partial class ConfigMenu : OptionInterface
         OpCheckBox alternateOECheck = new OpCheckBox(alternateOE, new Vector2(m, (_y -= 25)));
         OpCheckBox oneCycleCheck = new OpCheckBox(oneCycle, new Vector2(m, (_y -= 25)));
         OpCheckBox monkGatesCheck = new OpCheckBox(monkGates, new Vector2(m, (_y -= 25)));
-        OpLabel skippableEncounterOpt = new OpLabel(new Vector2(_t, _y + 4), new(55, 24), "Skip:");
+        OpLabel skippableEncounterOpt = new OpLabel(new Vector2(_t, (_y += 75) + 4), new(55, 24), "Skip:");
         OpLabel alternateOEOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "Alt:");
         OpLabel oneCycleOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "OneCycle:");
         OpLabel monkGatesOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "MonkGates:");

@@ -196,8 +196,8 @@ internal class Plugin : BaseUnityPlugin
         {
             Min = 40;
             Max = 100;
+            minutes = UnityEngine.Mathf.Lerp(Min, Max, UnityEngine.Random.value);
         }
-        minutes = UnityEngine.Mathf.Lerp(Min, Max, UnityEngine.Random.value);
         orig(self, world, minutes);
     }
 

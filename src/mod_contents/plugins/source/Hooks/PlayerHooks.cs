@@ -17,9 +17,9 @@ internal partial class PlayerHooks
         Plugin.Logger.LogInfo($"removed {deleter} from list");
     }
 
-    private static void AbstractCreature_ctor(On.AbstractCreature.orig_ctor orig, AbstractCreature self, World world, CreatureTemplate creatureTemplate, Creature realizedCreature, WorldCoordinate pos, EntityID ID)
+    private static void AbstractCreature_Realize(On.AbstractCreature.orig_Realize orig, AbstractCreature self)
     {
-        orig(self, world, creatureTemplate, realizedCreature, pos, ID);
+        orig(self);
         bool applyTrack = false;
         if (ConfigMenu.tracking.Value == false) return;
         if (self.realizedCreature == null) return;
@@ -36,12 +36,12 @@ internal partial class PlayerHooks
 
         if (applyTrack)
         {
-            if ((player.room?.game.session as StoryGameSession)?.saveStateNumber == Plugin.speedrunnerName || ConfigMenu.meanTracking.Value == true)
+            if ((self.world.game.session as StoryGameSession)?.saveStateNumber == Plugin.speedrunnerName || ConfigMenu.meanTracking.Value == true)
             {
                 if (ConfigMenu.meanTracking.Value == true) player.AddQuarternion(new Quaternion() { x = 3704.03f, y = 3307.34f });
                 else player.AddQuarternion(new Quaternion() { x = Random.Range(0f, 4096f), y = Random.Range(0f, 4096f) });
                 Plugin.Logger.LogInfo($"just added quart to player: {player}");
-            } else Plugin.Logger.LogInfo($"would of triggered but something is off: {player.room?.game.session}, {player.room?.game.session as StoryGameSession}, {(player.room?.game.session as StoryGameSession)?.saveStateNumber != Plugin.speedrunnerName}");
+            } else Plugin.Logger.LogInfo($"would of triggered but something is off: {self.world.game.session}, {self.world.game.session as StoryGameSession}, {(self.world.game.session as StoryGameSession)?.saveStateNumber != Plugin.speedrunnerName}");
             return;
         }
     }
@@ -59,8 +59,19 @@ internal partial class PlayerHooks
             }
             self.mainBodyChunk.vel *= 0f;
             self.bodyChunks[1].vel = Vector2.zero;
+            self.GetSpeedcat().noClipDistance ??= self.bodyChunkConnections[0].distance;
             self.bodyChunkConnections[0].distance = 0f;
 
+        }
+        else if (self.GetSpeedcat().noClipDistance is float distance)
+        {
+            foreach (var bodychunk in self.bodyChunks)
+            {
+                bodychunk.collideWithTerrain = true;
+                bodychunk.collideWithObjects = true;
+            }
+            self.bodyChunkConnections[0].distance = distance;
+            self.GetSpeedcat().noClipDistance = null;
         }
         self.GetSpeedcat().Update();
     }
