@@ -23,8 +23,8 @@ public partial class ConfigMenu : OptionInterface
     public static Configurable<bool> alternateOE;
     public static Configurable<KeyCode> noClip;
 
-    private const int _t = 170;
-    private const int m = 190;
+    private const int labelCol = 170;
+    private const int checkBoxCol = 190;
 
     public override void Initialize()
     {
@@ -32,36 +32,36 @@ public partial class ConfigMenu : OptionInterface
         OpTab opTab = new OpTab(this, "The Speedrunner");
         Tabs = new[] { opTab };
 
-        OpLabel jollyCoopHeader = new OpLabel(new Vector2(_t, _y), new(128, 24), "Jolly Co-op Invisibility", alignment: FLabelAlignment.Center, bigText: true);
-        OpCheckBox invisJollyP1check = new OpCheckBox(invisJollyP1, new Vector2(m, (_y -= 25)));
-        OpCheckBox invisJollyP2check = new OpCheckBox(invisJollyP2, new Vector2(m, (_y -= 25)));
-        OpCheckBox invisJollyP3check = new OpCheckBox(invisJollyP3, new Vector2(m, (_y -= 25)));
-        OpCheckBox invisJollyP4check = new OpCheckBox(invisJollyP4, new Vector2(m, (_y -= 25)));
-        OpLabel jollyP1 = new OpLabel(new Vector2(_t, (_y += 75) + 4), new(55, 24), "invisDef:");
-        OpLabel jollyP2 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p2:");
-        OpLabel jollyP3 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p3:");
-        OpLabel jollyP4 = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "p4:");
+        OpLabel jollyCoopHeader = new OpLabel(new Vector2(labelCol, _y), new(128, 24), "Jolly Co-op Invisibility", alignment: FLabelAlignment.Center, bigText: true);
+        OpCheckBox invisJollyP1check = new OpCheckBox(invisJollyP1, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox invisJollyP2check = new OpCheckBox(invisJollyP2, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox invisJollyP3check = new OpCheckBox(invisJollyP3, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox invisJollyP4check = new OpCheckBox(invisJollyP4, new Vector2(checkBoxCol, (_y -= 25)));
+        OpLabel jollyP1 = new OpLabel(new Vector2(labelCol, (_y += 75) + 4), new(55, 24), "invisDef:");
+        OpLabel jollyP2 = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "p2:");
+        OpLabel jollyP3 = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "p3:");
+        OpLabel jollyP4 = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "p4:");
 
 
-        OpLabel trackingHeader = new OpLabel(new Vector2(_t, (_y -= 35)), new(128, 24), "Tracking Logs", alignment: FLabelAlignment.Center, bigText: true);
-        OpCheckBox trackingCheck = new OpCheckBox(tracking, new Vector2(m, (_y -= 25)));
-        OpCheckBox meanTrackingCheck = new OpCheckBox(meanTracking, new Vector2(m, (_y -= 25)));
-        OpLabel trackingOpt = new OpLabel(new Vector2(_t, (_y += 25) + 4), new(55, 24), "tracking:");
-        OpLabel meanTrackingOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "meanTrack:");
+        OpLabel trackingHeader = new OpLabel(new Vector2(labelCol, (_y -= 35)), new(128, 24), "Tracking Logs", alignment: FLabelAlignment.Center, bigText: true);
+        OpCheckBox trackingCheck = new OpCheckBox(tracking, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox meanTrackingCheck = new OpCheckBox(meanTracking, new Vector2(checkBoxCol, (_y -= 25)));
+        OpLabel trackingOpt = new OpLabel(new Vector2(labelCol, (_y += 25) + 4), new(55, 24), "tracking:");
+        OpLabel meanTrackingOpt = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "meanTrack:");
 
-        OpLabel oracleHeader = new OpLabel(new Vector2(_t, (_y -= 35)), new(128, 24), "Oracle Encounters", alignment: FLabelAlignment.Center, bigText: true);
-        OpCheckBox skippableEncounterCheck = new OpCheckBox(skippableEncounter, new Vector2(m, (_y -= 25)));
-        OpCheckBox alternateOECheck = new OpCheckBox(alternateOE, new Vector2(m, (_y -= 25)));
-        OpCheckBox oneCycleCheck = new OpCheckBox(oneCycle, new Vector2(m, (_y -= 25)));
-        OpCheckBox monkGatesCheck = new OpCheckBox(monkGates, new Vector2(m, (_y -= 25)));
-        OpLabel skippableEncounterOpt = new OpLabel(new Vector2(_t, (_y += 75) + 4), new(55, 24), "Skip:");
-        OpLabel alternateOEOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "Alt:");
-        OpLabel oneCycleOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "OneCycle:");
-        OpLabel monkGatesOpt = new OpLabel(new Vector2(_t, (_y -= 25)), new(55, 24), "MonkGates:");
+        OpLabel oracleHeader = new OpLabel(new Vector2(labelCol, (_y -= 35)), new(128, 24), "Oracle Encounters", alignment: FLabelAlignment.Center, bigText: true);
+        OpCheckBox skippableEncounterCheck = new OpCheckBox(skippableEncounter, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox alternateOECheck = new OpCheckBox(alternateOE, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox oneCycleCheck = new OpCheckBox(oneCycle, new Vector2(checkBoxCol, (_y -= 25)));
+        OpCheckBox monkGatesCheck = new OpCheckBox(monkGates, new Vector2(checkBoxCol, (_y -= 25)));
+        OpLabel skippableEncounterOpt = new OpLabel(new Vector2(labelCol, (_y += 75) + 4), new(55, 24), "Skip:");
+        OpLabel alternateOEOpt = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "Alt:");
+        OpLabel oneCycleOpt = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "OneCycle:");
+        OpLabel monkGatesOpt = new OpLabel(new Vector2(labelCol, (_y -= 25)), new(55, 24), "MonkGates:");
 
-        OpLabel keybindHeader = new OpLabel(new Vector2(_t, (_y -= 35)), new(128, 24), "Keyboard Controls", alignment: FLabelAlignment.Center, bigText: true);
+        OpLabel keybindHeader = new OpLabel(new Vector2(labelCol, (_y -= 35)), new(128, 24), "Keyboard Controls", alignment: FLabelAlignment.Center, bigText: true);
         OpKeyBinder clipKey = new OpKeyBinder(noClip, new Vector2(255, (_y -= 30)), new(128, 30), false, OpKeyBinder.BindController.AnyController);
-        OpLabel clipOpt = new OpLabel(new Vector2(_t, _y + 5), new(55, 24), "Noclip:");
+        OpLabel clipOpt = new OpLabel(new Vector2(labelCol, _y + 5), new(55, 24), "Noclip:");
 
 
 
