@@ -28,7 +28,7 @@ namespace Speedrunner
             }
         }
 
-        public bool IsInvisble()
+        public bool IsInvisible()
         {
             if (!IsSpeedcat || !playerRef.TryGetTarget(out var player))
             {

@@ -77,7 +77,7 @@ namespace Speedrunner
         {
             orig(self, sLeaser, rCam, timeStacker, camPos);
 
-            if (self.player.GetSpeedcat().IsInvisble())
+            if (self.player.GetSpeedcat().IsInvisible())
             {
                 for (int i = 0; i < sLeaser.sprites.Length; i++)
                 {

@@ -171,21 +171,21 @@ internal class Plugin : BaseUnityPlugin
 
     private IntVector2 OneCycleFoodMeter(On.SlugcatStats.orig_SlugcatFoodMeter orig, SlugcatStats.Name slugName)
     {
-        IntVector2 orig_ = orig(slugName);
+        IntVector2 foodMeter = orig(slugName);
         if (SlugBase.SlugBaseCharacter.TryGet(slugName, out var chara) && OnlyOneCycle.TryGet(chara, out var onlyOne) && onlyOne)
         {
             if (ConfigMenu.oneCycle.Value)
             {
-                orig_.y = 43;
-                orig_.x = 43;
+                foodMeter.y = 43;
+                foodMeter.x = 43;
             }
             else
             {
-                orig_.y = 4;
-                orig_.x = 7;
+                foodMeter.y = 4;
+                foodMeter.x = 7;
             }
         }
-        return orig_;
+        return foodMeter;
     }
 
     private void OneCycleRainCycle(On.RainCycle.orig_ctor orig, RainCycle self, World world, float minutes)

@@ -11,10 +11,10 @@ namespace Speedrunner;
 internal partial class PlayerHooks
 {
     private static List<Player> TrackList = new();
-    public static void AddToList(Player deleter)
+    public static void RemoveFromList(Player player)
     {
-        TrackList.Remove(deleter);
-        Plugin.Logger.LogInfo($"removed {deleter} from list");
+        TrackList.Remove(player);
+        Plugin.Logger.LogInfo($"removed {player} from list");
     }
 
     private static void AbstractCreature_Realize(On.AbstractCreature.orig_Realize orig, AbstractCreature self)
