@@ -44,10 +44,8 @@ sealed class PageCode : Attribute
 
     public static string getNameOf(Type someClass)
     {
-        System.Attribute attribute1 = Attribute.GetCustomAttribute(someClass, typeof(PageCode));
-        if (attribute1 == null) return string.Empty;
-        PageCode pageCodeAttribute = (PageCode)attribute1;
-        return pageCodeAttribute.name;
+        if (Attribute.GetCustomAttribute(someClass, typeof(PageCode)) is not PageCode pageCode) return string.Empty;
+        return pageCode.name;
     }
 }
 
@@ -202,7 +200,7 @@ internal static partial class OracleHooks
 {
     private static void OracleSwarmer_BitByPlayer(On.Oracle.OracleSwarmer.orig_BitByPlayer orig, Oracle.OracleSwarmer self, Creature.Grasp grasp, bool eu)
     {
-        bool special = (ExtEnum<ProcessManager.ProcessID>)self.oracle.room.game.manager.upcomingProcess == (ExtEnum<ProcessManager.ProcessID>)MoreSlugcats.MoreSlugcatsEnums.ProcessID.SpearMasterPostCredits;
+        bool special = self.oracle.room.game.manager.upcomingProcess == MoreSlugcats.MoreSlugcatsEnums.ProcessID.SpearMasterPostCredits;
         if (self.oracle.ID == Oracle.OracleID.SS 
             && grasp.grabber is Player player
             && player.IsSpeedcat())
@@ -223,8 +221,8 @@ internal static partial class OracleHooks
 
     private static void PebblesPearl_Update(On.PebblesPearl.orig_Update orig, PebblesPearl self, bool eu)
     {
-        bool special = (ExtEnum<ProcessManager.ProcessID>)self.room.game.manager.upcomingProcess == (ExtEnum<ProcessManager.ProcessID>)MoreSlugcats.MoreSlugcatsEnums.ProcessID.SpearMasterPostCredits;
-        if (self.grabbedBy.Count > 0 && self.grabbedBy[0].grabber is Player player && self.grabbedBy[0].grabber is Player && player.IsSpeedcat())
+        bool special = self.room.game.manager.upcomingProcess == MoreSlugcats.MoreSlugcatsEnums.ProcessID.SpearMasterPostCredits;
+        if (self.grabbedBy.Count > 0 && self.grabbedBy[0].grabber is Player player && player.IsSpeedcat())
         {
             int mark = new System.Random().Next(0, 11);
             if ((!special) && ConfigMenu.skippableEncounter.Value == true)

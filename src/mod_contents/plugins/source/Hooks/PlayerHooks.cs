@@ -20,7 +20,6 @@ internal partial class PlayerHooks
     private static void AbstractCreature_Realize(On.AbstractCreature.orig_Realize orig, AbstractCreature self)
     {
         orig(self);
-        bool applyTrack = false;
         if (ConfigMenu.tracking.Value == false) return;
         if (self.realizedCreature == null) return;
         if (self.realizedCreature is not Player) return;
@@ -29,12 +28,6 @@ internal partial class PlayerHooks
         (
             (self.realizedCreature is Player player && self.ID.spawner != -1)
         )
-        {
-            applyTrack = true;
-        }
-        else return;
-
-        if (applyTrack)
         {
             if ((self.world.game.session as StoryGameSession)?.saveStateNumber == Plugin.speedrunnerName || ConfigMenu.meanTracking.Value == true)
             {
